@@ -1,9 +1,7 @@
 using System;
 
-using Welririx.Log;
 using Welririx.UI.Web;
 using Welririx.Datasource;
-using Welririx.Util.Configuration;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.Billing
