@@ -9,8 +9,6 @@ using Welririx.Datasource;
 
 namespace Welririx.Tests
 {
-	public class SampleComponent : BusinessComponent { }
-
 	// Named as an applet so that its strings file is the viewer's.
 	public class OneoffChargeInfoViewerApplet { }
 
@@ -40,7 +38,7 @@ namespace Welririx.Tests
 		public void NewComponentMakesTheNamedClassForTheUser()
 		{
 			User l_objUser = User.Load("clerk");
-			SampleComponent l_objComponent = ServerApplication.NewComponent("Welririx.Tests.SampleComponent", l_objUser) as SampleComponent;
+			BusinessComponent l_objComponent = ServerApplication.NewComponent("Welririx.Billing.OneoffCharge", l_objUser) as BusinessComponent;
 			Assert.NotNull(l_objComponent);
 			Assert.Same(l_objUser, l_objComponent.User);
 			Assert.Null(ServerApplication.NewComponent("Welririx.Billing.NoSuchComponent", l_objUser));

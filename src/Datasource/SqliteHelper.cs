@@ -54,8 +54,18 @@ namespace Welririx.Datasource
 			using (SqliteConnection l_objConnection = Open())
 			using (SqliteDataReader l_objReader = NewCommand(l_objConnection, p_strSql, p_objArgs).ExecuteReader())
 			{
+				// Filled by hand: DataTable.Load would enforce the keys of the reader's schema.
 				DataTable l_dtbResult = new DataTable();
-				l_dtbResult.Load(l_objReader);
+				for (int i = 0; i < l_objReader.FieldCount; i++)
+				{
+					l_dtbResult.Columns.Add(l_objReader.GetName(i), typeof(object));
+				}
+				object[] l_objValues = new object[l_objReader.FieldCount];
+				while (l_objReader.Read())
+				{
+					l_objReader.GetValues(l_objValues);
+					l_dtbResult.Rows.Add(l_objValues);
+				}
 				return l_dtbResult;
 			}
 		}
