@@ -10,7 +10,7 @@ RUN_DIR="$(mkdir -p "${RUN_DIR:-run/$PORT}" && cd "${RUN_DIR:-run/$PORT}" && pwd
 
 [ -n "${SKIP_BUILD:-}" ] || dotnet build src/Welririx.csproj -v q -nologo >&2
 mkdir -p "$RUN_DIR/site/App_Data" "$RUN_DIR/tmp"
-cp -r web/. "$RUN_DIR/site/"
+cp -r web/. stubs/web/. "$RUN_DIR/site/"
 if [ ! -f "$RUN_DIR/site/App_Data/welririx.db" ]; then
 	cat db/schema.sql stubs/sample-data.sql | sqlite3 "$RUN_DIR/site/App_Data/welririx.db"
 fi
