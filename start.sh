@@ -24,4 +24,5 @@ trap 'kill $FCGI 2>/dev/null; kill $(cat "$RUN_DIR/nginx.pid" 2>/dev/null) 2>/de
 for i in $(seq 100); do [ -S "$RUN_DIR/fcgi.sock" ] && break; sleep 0.1; done
 chmod 777 "$RUN_DIR/fcgi.sock"
 echo "Serving http://127.0.0.1:$PORT/" >&2
-nginx -p "$RUN_DIR" -c "$RUN_DIR/nginx.conf"
+nginx -p "$RUN_DIR" -c "$RUN_DIR/nginx.conf" &
+wait $!
