@@ -262,7 +262,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Sets every control whose id contains p_strIDPart, posted or on the page.
+		/// Sets every control whose id ends with p_strIDPart, posted or on the page.
 		/// </summary>
 		public Result SetControlValueContaining(string p_strIDPart, string p_strValue)
 		{
@@ -277,7 +277,7 @@ namespace Welririx.UI.Web
 			}
 			foreach (string l_strID in l_objIDs)
 			{
-				if (l_strID.Contains(p_strIDPart))
+				if (l_strID.EndsWith(p_strIDPart))
 				{
 					SetControlValue(l_strID, p_strValue);
 				}
@@ -286,7 +286,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// The posted value of the control whose id is, or else contains, p_strIDPart: a string,
+		/// The posted value of the control whose id is, or else ends with, p_strIDPart: a string,
 		/// or a GridState for a grid; null when there is none.
 		/// </summary>
 		public object GetControlValueContaining(string p_strIDPart)
@@ -297,7 +297,7 @@ namespace Welririx.UI.Web
 			}
 			foreach (DictionaryEntry l_objEntry in VContext.ControlValues)
 			{
-				if (((string)l_objEntry.Key).Contains(p_strIDPart))
+				if (((string)l_objEntry.Key).EndsWith(p_strIDPart))
 				{
 					return l_objEntry.Value;
 				}

@@ -32,14 +32,15 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>
-		/// The control's style, with its width and height; LEFT and TOP place it absolutely.
+		/// The control's style, with its width and height.
 		/// </summary>
 		public static string Style(WebControl p_objControl, string p_strMore)
 		{
 			StringBuilder l_objStyle = new StringBuilder(p_strMore);
 			if (p_objControl.Style["LEFT"] != null || p_objControl.Style["TOP"] != null)
 			{
-				l_objStyle.Append("position:absolute;");
+				// A tab pane is moved from its place; other controls are placed in their group area.
+				l_objStyle.Append(p_objControl is TabPane ? "position:relative;" : "position:absolute;");
 			}
 			l_objStyle.Append(p_objControl.Style.Value);
 			if (!p_objControl.Width.IsEmpty) l_objStyle.Append(";width:" + p_objControl.Width);

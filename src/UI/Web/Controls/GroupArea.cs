@@ -185,7 +185,7 @@ namespace Welririx.UI.Web.Controls
 	{
 		protected override void Render(HtmlTextWriter writer)
 		{
-			writer.Write("<div class=\"wx-tabs\"" + Html.Attr("id", ID) + Html.Style(this, "position:relative;") + "><div class=\"wx-tabbar\">");
+			writer.Write("<div class=\"wx-tabs\"" + Html.Attr("id", ID) + Html.Style(this, "") + "><div class=\"wx-tabbar\">");
 			foreach (Control l_objChild in Controls)
 			{
 				Tab l_objTab = l_objChild as Tab;
