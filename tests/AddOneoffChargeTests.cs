@@ -45,7 +45,7 @@ namespace Welririx.Tests
 			Assert.Equal("Add One-off Charge", l_objOpen["Title"]);
 			Window l_objDialog = _Browser.Open((string)l_objOpen["Url"]);
 			Assert.Equal("1", l_objDialog.Values["ebChargeBy"]);
-			Assert.Equal(DateTime.Today.ToShortDateString(), l_objDialog.Values["ebChargeDate"]);
+			Assert.Equal(DateTime.Today.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture), l_objDialog.Values["ebChargeDate"]);
 			Assert.Null(Browser.Command(_Browser.Raise(_Start, "OnClickAdd", "btnAdd", null, "ebAccountKey", ""), "CmdOpenWindow"));
 			SqliteHelper.Execute("DELETE FROM UserRights WHERE RightID = 9959");
 			try
