@@ -18,44 +18,44 @@ CREATE TABLE RateTableSetups (
 	LineItemSetupKey INTEGER NOT NULL);
 CREATE TABLE RateTableDetails (
 	RateTableDetailKey INTEGER PRIMARY KEY, RateTableSetupKey INTEGER NOT NULL, RateType INTEGER NOT NULL,
-	UnitOfMeasure TEXT NOT NULL, RatePerUnit REAL NOT NULL DEFAULT 0, MinimumCharge REAL NOT NULL DEFAULT 0,
-	MaximumCharge REAL NOT NULL DEFAULT 0, NumberUsageDays INTEGER NOT NULL DEFAULT 0,
+	UnitOfMeasure TEXT NOT NULL, RatePerUnit DOUBLE NOT NULL DEFAULT 0, MinimumCharge DOUBLE NOT NULL DEFAULT 0,
+	MaximumCharge DOUBLE NOT NULL DEFAULT 0, NumberUsageDays INTEGER NOT NULL DEFAULT 0,
 	StandardCycleDays INTEGER NOT NULL DEFAULT 0);
 CREATE TABLE RateTableSteps (
-	RateTableDetailKey INTEGER NOT NULL, StepNumber INTEGER NOT NULL, Quantity REAL NOT NULL, Rate REAL NOT NULL,
+	RateTableDetailKey INTEGER NOT NULL, StepNumber INTEGER NOT NULL, Quantity DOUBLE NOT NULL, Rate DOUBLE NOT NULL,
 	PRIMARY KEY (RateTableDetailKey, StepNumber));
 
 -- Bills are made by the billing run; a bill key of 1 is "not billed".
-CREATE TABLE Bills (BillKey INTEGER PRIMARY KEY, AccountKey INTEGER NOT NULL, BillDate DATETIME NOT NULL, Amount REAL NOT NULL);
+CREATE TABLE Bills (BillKey INTEGER PRIMARY KEY, AccountKey INTEGER NOT NULL, BillDate DATETIME NOT NULL, Amount DOUBLE NOT NULL);
 
 -- One-off charges and how their amount was calculated.
 CREATE TABLE CalculationTables (
 	CalculationTableKey INTEGER PRIMARY KEY, RateTableSetupKey INTEGER NOT NULL,
 	Prorated INTEGER NOT NULL DEFAULT 0, UsageDays INTEGER NOT NULL DEFAULT 0, CycleDays INTEGER NOT NULL DEFAULT 0,
-	MaximumUsed INTEGER NOT NULL DEFAULT 0, MaximumCharge REAL NOT NULL DEFAULT 0,
-	MinimumUsed INTEGER NOT NULL DEFAULT 0, MinimumCharge REAL NOT NULL DEFAULT 0,
+	MaximumUsed INTEGER NOT NULL DEFAULT 0, MaximumCharge DOUBLE NOT NULL DEFAULT 0,
+	MinimumUsed INTEGER NOT NULL DEFAULT 0, MinimumCharge DOUBLE NOT NULL DEFAULT 0,
 	FormulaUsed INTEGER NOT NULL DEFAULT 0, FormulaLast INTEGER NOT NULL DEFAULT 0, FormulaName TEXT NOT NULL DEFAULT '',
-	FormulaInput REAL NOT NULL DEFAULT 0, FormulaOutput REAL NOT NULL DEFAULT 0);
+	FormulaInput DOUBLE NOT NULL DEFAULT 0, FormulaOutput DOUBLE NOT NULL DEFAULT 0);
 CREATE TABLE OneoffCharges (
 	OneoffChargeKey INTEGER PRIMARY KEY, AccountKey INTEGER NOT NULL, LineItemSetupKey INTEGER NOT NULL,
-	PrintText TEXT NOT NULL DEFAULT '', Amount REAL NOT NULL, Subtotal REAL NOT NULL DEFAULT 0,
-	Quantity REAL NOT NULL DEFAULT 1, Value REAL NOT NULL DEFAULT 0, UnitOfMeasure TEXT NOT NULL DEFAULT '',
+	PrintText TEXT NOT NULL DEFAULT '', Amount DOUBLE NOT NULL, Subtotal DOUBLE NOT NULL DEFAULT 0,
+	Quantity DOUBLE NOT NULL DEFAULT 1, Value DOUBLE NOT NULL DEFAULT 0, UnitOfMeasure TEXT NOT NULL DEFAULT '',
 	ChargedBy INTEGER, ChargedDateTime DATETIME NOT NULL, Comments TEXT NOT NULL DEFAULT '',
 	ServiceRequestNumber INTEGER NOT NULL DEFAULT 0);
 CREATE TABLE CalculationDetails (
 	CalculationDetailKey INTEGER PRIMARY KEY, OneoffChargeKey INTEGER NOT NULL, RateTableDetailKey INTEGER NOT NULL,
 	CalculationTableKey INTEGER NOT NULL DEFAULT 1, UnitOfMeasure TEXT NOT NULL DEFAULT '',
-	RatePerUnit REAL NOT NULL DEFAULT 0, MinimumCharge REAL NOT NULL DEFAULT 0, MaximumCharge REAL NOT NULL DEFAULT 0,
+	RatePerUnit DOUBLE NOT NULL DEFAULT 0, MinimumCharge DOUBLE NOT NULL DEFAULT 0, MaximumCharge DOUBLE NOT NULL DEFAULT 0,
 	NumberUsageDays INTEGER NOT NULL DEFAULT 0, StandardCycleDays INTEGER NOT NULL DEFAULT 0,
-	FullAmount REAL NOT NULL DEFAULT 0);
+	FullAmount DOUBLE NOT NULL DEFAULT 0);
 CREATE TABLE CalculationDetailSteps (
-	CalculationDetailKey INTEGER NOT NULL, StepNumber INTEGER NOT NULL, Usage REAL NOT NULL, Charge REAL NOT NULL,
+	CalculationDetailKey INTEGER NOT NULL, StepNumber INTEGER NOT NULL, Usage DOUBLE NOT NULL, Charge DOUBLE NOT NULL,
 	PRIMARY KEY (CalculationDetailKey, StepNumber));
 
 -- The account's transactions; each is one line item, billed once BillKey is above 1.
 CREATE TABLE AccountTransactions (
 	AccountTransactionKey INTEGER PRIMARY KEY, AccountKey INTEGER NOT NULL, OneoffChargeKey INTEGER NOT NULL,
-	PrintText TEXT NOT NULL DEFAULT '', Amount REAL NOT NULL, PaidAmount REAL NOT NULL DEFAULT 0,
+	PrintText TEXT NOT NULL DEFAULT '', Amount DOUBLE NOT NULL, PaidAmount DOUBLE NOT NULL DEFAULT 0,
 	BillKey INTEGER NOT NULL DEFAULT 1);
 
 -- Service requests (CRM) and their link to the one-off charges added for them.

@@ -34,7 +34,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>
 		/// The control's style, with its width and height.
 		/// </summary>
-		public static string Style(WebControl p_objControl, string p_strMore)
+		public static string Style(WebControl p_objControl, string p_strMore, bool p_bSize = true)
 		{
 			StringBuilder l_objStyle = new StringBuilder(p_strMore);
 			if (p_objControl.Style["LEFT"] != null || p_objControl.Style["TOP"] != null)
@@ -43,8 +43,8 @@ namespace Welririx.UI.Web.Controls
 				l_objStyle.Append(p_objControl is TabPane ? "position:relative;" : "position:absolute;");
 			}
 			l_objStyle.Append(p_objControl.Style.Value);
-			if (!p_objControl.Width.IsEmpty) l_objStyle.Append(";width:" + p_objControl.Width);
-			if (!p_objControl.Height.IsEmpty) l_objStyle.Append(";height:" + p_objControl.Height);
+			if (p_bSize && !p_objControl.Width.IsEmpty) l_objStyle.Append(";width:" + p_objControl.Width);
+			if (p_bSize && !p_objControl.Height.IsEmpty) l_objStyle.Append(";height:" + p_objControl.Height);
 			return Attr("style", l_objStyle.ToString());
 		}
 
@@ -133,9 +133,11 @@ namespace Welririx.UI.Web.Controls
 
 		protected override void Render(HtmlTextWriter writer)
 		{
-			writer.Write("<span class=\"wx-eb\"" + Html.Style(this, "") + "><label" + Html.Attr("for", ID) + Html.Attr("title", LabelTip)
-				+ Html.Attr("style", LabelOffset.IsEmpty ? "" : "width:" + LabelOffset) + ">" + HttpUtility.HtmlEncode(LabelText) + "</label>");
+			// The box's width and height are the input's.
+			writer.Write("<span class=\"wx-eb\"" + Html.Style(this, "", false) + ">" + (string.IsNullOrEmpty(LabelText) ? "" : "<label" + Html.Attr("for", ID)
+				+ Html.Attr("title", LabelTip) + Html.Attr("style", LabelOffset.IsEmpty ? "" : "width:" + LabelOffset) + ">" + HttpUtility.HtmlEncode(LabelText) + "</label>"));
 			writer.Write("<input data-v=\"1\"" + Html.Attr("id", ID) + Html.Attr("name", ID) + Html.Attr("value", Text) + Html.Attr("title", ToolTip)
+				+ Html.Attr("style", (Width.IsEmpty ? "" : "width:" + Width + ";") + (Height.IsEmpty ? "" : "height:" + Height))
 				+ Html.Attr("data-bind", Bind) + Html.Attr("data-label", LabelText) + Html.Attr("data-fmt", FormatType) + Html.Attr("data-min", RangeMinValid)
 				+ (Required ? " data-req=\"1\"" : "") + (MaxLength > 0 ? Html.Attr("maxlength", MaxLength) : "") + Html.Attr("data-change", OnTextChangedRule)
 				+ (TabIndex != 0 ? Html.Attr("tabindex", TabIndex) : "") + (Enabled ? "" : " disabled") + ">");
