@@ -48,6 +48,15 @@ namespace Welririx.UI.Web.Controls
 			return Attr("style", l_objStyle.ToString());
 		}
 
+		/// <summary>
+		/// The label of a box, none when it has no text.
+		/// </summary>
+		public static string Label(string p_strFor, string p_strText, string p_strTip, Unit p_objOffset)
+		{
+			return string.IsNullOrEmpty(p_strText) ? "" : "<label" + Attr("for", p_strFor) + Attr("title", p_strTip)
+				+ Attr("style", p_objOffset.IsEmpty ? "" : "width:" + p_objOffset) + ">" + HttpUtility.HtmlEncode(p_strText) + "</label>";
+		}
+
 		public static string Children(Control p_objControl)
 		{
 			System.IO.StringWriter l_objHtml = new System.IO.StringWriter();
@@ -134,8 +143,7 @@ namespace Welririx.UI.Web.Controls
 		protected override void Render(HtmlTextWriter writer)
 		{
 			// The box's width and height are the input's.
-			writer.Write("<span class=\"wx-eb\"" + Html.Style(this, "", false) + ">" + (string.IsNullOrEmpty(LabelText) ? "" : "<label" + Html.Attr("for", ID)
-				+ Html.Attr("title", LabelTip) + Html.Attr("style", LabelOffset.IsEmpty ? "" : "width:" + LabelOffset) + ">" + HttpUtility.HtmlEncode(LabelText) + "</label>"));
+			writer.Write("<span class=\"wx-eb\"" + Html.Style(this, "", false) + ">" + Html.Label(ID, LabelText, LabelTip, LabelOffset));
 			writer.Write("<input data-v=\"1\"" + Html.Attr("id", ID) + Html.Attr("name", ID) + Html.Attr("value", Text) + Html.Attr("title", ToolTip)
 				+ Html.Attr("style", (Width.IsEmpty ? "" : "width:" + Width + ";") + (Height.IsEmpty ? "" : "height:" + Height))
 				+ Html.Attr("data-bind", Bind) + Html.Attr("data-label", LabelText) + Html.Attr("data-fmt", FormatType) + Html.Attr("data-min", RangeMinValid)
@@ -181,8 +189,7 @@ namespace Welririx.UI.Web.Controls
 
 		protected override void Render(HtmlTextWriter writer)
 		{
-			writer.Write("<span class=\"wx-eb\"" + Html.Style(this, "") + "><label" + Html.Attr("for", ID) + Html.Attr("title", LabelTip)
-				+ Html.Attr("style", LabelOffset.IsEmpty ? "" : "width:" + LabelOffset) + ">" + HttpUtility.HtmlEncode(LabelText) + "</label>");
+			writer.Write("<span class=\"wx-eb\"" + Html.Style(this, "") + ">" + Html.Label(ID, LabelText, LabelTip, LabelOffset));
 			writer.Write("<select data-v=\"1\"" + Html.Attr("id", ID) + Html.Attr("name", ID) + Html.Attr("data-bind", Bind)
 				+ (TabIndex != 0 ? Html.Attr("tabindex", TabIndex) : "") + "><option value=\"\"></option>");
 			foreach (DropDownItem l_objItem in _Items)
