@@ -9,9 +9,6 @@ using Welririx.Datasource;
 
 namespace Welririx.Tests
 {
-	// Named as an applet so that its strings file is the viewer's.
-	public class OneoffChargeInfoViewerApplet { }
-
 	public class CoreTests
 	{
 		public CoreTests()
@@ -66,7 +63,7 @@ namespace Welririx.Tests
 		[Fact]
 		public void LocalStringsAreReadWithAndWithoutArguments()
 		{
-			object l_objOwner = new OneoffChargeInfoViewerApplet();
+			object l_objOwner = new Welririx.Billing.OneoffChargeInfoViewerApplet();
 			string l_strText = "";
 			Assert.True(ServerApplication.Strings.LoadLocalString(ref l_strText, l_objOwner, "MaximumFinalCharge", "200.00").IsSuccess);
 			Assert.Equal("Maximum charge of 200.00 applied", l_strText);
