@@ -63,14 +63,7 @@ namespace Welririx.UI.Web.Controls
 		/// </summary>
 		public void AddData(DataTable p_dtbData, bool p_bAppend)
 		{
-			if (p_bAppend && _Data != null)
-			{
-				_Data.Merge(p_dtbData);
-			}
-			else
-			{
-				_Data = p_dtbData;
-			}
+			_Data = p_dtbData;
 			((Page)Page).Refresh(this);
 		}
 
