@@ -337,9 +337,8 @@ namespace Welririx.Billing
 									//Set the ServiceRequestNumber to be the SVEntityKey
 									l_OneoffCharge.ServiceRequestNumber.ServiceRequestNumber = 
 										Converter.CastToInt(GetStateValue(_SVEntityKey));
-									// The Result of Update is not added to l_objResult, so a
-									// failed update does not stop the modal from closing.
-									l_OneoffCharge.Update();
+									// A failed update keeps the modal open with its Result.
+									l_objResult += l_OneoffCharge.Update();
 								}
 							}
 							if (l_objResult.IsSuccess)

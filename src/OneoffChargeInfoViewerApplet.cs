@@ -1037,6 +1037,12 @@ namespace Welririx.Billing
                     {
                         // Render the OuterGroupArea
                         GroupArea myGroupArea = FindControl(_RATETABLE_DETAILGroupArea) as GroupArea;
+                        if (myGroupArea == null)
+                        {
+                            retStatus +=new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Warning,
+                                "NULL GroupArea in RenderRateTableTab().");
+                            break;
+                        }
 
                         // Render the Control on the GroupArea
                         DynamicGUI guiCurrent = new DynamicGUI(myGroupArea);
@@ -1044,7 +1050,7 @@ namespace Welririx.Billing
                         // count carries on from the first loop, so the summary blocks take rows
                         // below the rate rows, and their ids ("innerGroupArea" + n) stay distinct
                         // from each other.
-                        RenderTableCalculationDetail(myGroupArea, guiCurrent, calcTable, count++);
+                        retStatus += RenderTableCalculationDetail(myGroupArea, guiCurrent, calcTable, count++);
 
                         calcTableDictionary.Add(
                             calcTable.CalculationTableKey, 
@@ -1755,8 +1761,7 @@ namespace Welririx.Billing
                         true, DynamicGUI.ControlAlignment.Left, false, 350, NullDefault.StringDefault);										
                     p_objDynamicGUI.SetParent(_SUMMARY_PAYMENTGroupArea);
                 }
-                // The date is compared as formatted text with the empty-string default.
-                if (p_objOneoffCharge.ChargedDateTime.ToShortDateString() != NullDefault.StringDefault)
+                if (p_objOneoffCharge.ChargedDateTime != NullDefault.DateTimeDefault)
                 {
                     string strDate		= p_objOneoffCharge.ChargedDateTime.ToShortDateString();
                     retStatus					+= p_objDynamicGUI.AddTextTemplate("ttChargedDate", "{0}", 400, true);
