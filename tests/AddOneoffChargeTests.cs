@@ -9,7 +9,7 @@ using Welririx.Datasource;
 namespace Welririx.Tests
 {
 	/// <summary>
-	/// The start page and the Add One-off Charge dialog (J0-J9), through the served pages.
+	/// The start page and the Add One-off Charge dialog, through the served pages.
 	/// </summary>
 	[Collection("Site")]
 	public class AddOneoffChargeTests

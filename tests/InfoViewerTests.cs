@@ -11,7 +11,7 @@ using Welririx.Resources.RateTable;
 namespace Welririx.Tests
 {
 	/// <summary>
-	/// The One-off Charge info viewer (J10-J17), opened from the start page's grid.
+	/// The One-off Charge info viewer, opened from the start page's grid.
 	/// </summary>
 	[Collection("Site")]
 	public class InfoViewerTests
