@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
+using Welririx.Core.Configuration;
 using Welririx.CRM;
 using Welririx.Resources;
 using Welririx.Resources.RateTable;
@@ -164,7 +165,7 @@ namespace Welririx.Billing
 				l_objResult += RenderOneoffChargePage();
 				// This code is turned into a warning message box so that the page still opens and
 				// shows the reason, instead of failing the whole load.
-				if (!l_objResult.IsSuccess && l_objResult.Code == 2473999)
+				if (!l_objResult.IsSuccess && l_objResult.Code == ServiceRequest.ResultCodes.NOTFOUNDServiceRequest)
 				{
 					//set failure as success to display message box
 					string strErrMsg = l_objResult.Description;
@@ -851,17 +852,17 @@ namespace Welririx.Billing
 								NullDefault.StringDefault));		
 						}
 					}
-					else if (l_objResult.Code == 47000)
+					else if (l_objResult.Code == UnitsOfMeasureConfig.ResultCodes.NOTFOUNDFile)
 					{
 						l_objResult = Result.Success;
 						l_objResult	+= DisplayMessage("NOTFOUNDFile",NullDefault.StringDefault);
 					}
-					else if (l_objResult.Code == 47001)
+					else if (l_objResult.Code == UnitsOfMeasureConfig.ResultCodes.INVALIDNodeUnitOFMeasurement)
 					{
 						l_objResult = Result.Success;
 						l_objResult += DisplayMessage("INVALIDNodeUnitOFMeasurement",NullDefault.StringDefault);
 					}
-					else if (l_objResult.Code == 2013997)
+					else if (l_objResult.Code == UnitsOfMeasureConfig.ResultCodes.INVALIDXml)
 					{
 						l_objResult = Result.Success;
 						l_objResult	+= DisplayMessage("INVALIDNodeUnitOFMeasurement",NullDefault.StringDefault);
