@@ -189,8 +189,7 @@ namespace Welririx.Billing
 				// Quantity is held as a double, so it is cast to decimal to multiply with the
 				// decimal subtotal. A fractional quantity is kept.
 				decimal l_decQuantity = (decimal)l_OneoffCharge.Quantity;
-				decimal l_decAmount = l_OneoffCharge.Subtotal*l_decQuantity;
-				l_OneoffCharge.Amount = l_decAmount;
+				l_OneoffCharge.Amount = l_OneoffCharge.Subtotal*l_decQuantity;
 			}
 			else
 			{
@@ -208,7 +207,7 @@ namespace Welririx.Billing
 			Result l_objResult = Result.Success;
 			// The keys are copied to a list before any values are set, so changing ControlValues
 			// does not happen while it is being enumerated.
-			IDictionaryEnumerator l_enumMembers = (IDictionaryEnumerator) base.VContext.ControlValues.GetEnumerator();
+			IDictionaryEnumerator l_enumMembers = base.VContext.ControlValues.GetEnumerator();
 			ArrayList l_arlKeys = new ArrayList();
 			while (l_enumMembers.MoveNext())
 			{
@@ -398,10 +397,7 @@ namespace Welririx.Billing
 							l_objResult += l_objOneoffCharge.LineItemSetup.CopyFrom(l_objLineItemSetups[0]);
 							if (l_objResult.IsSuccess)
 							{
-								if (l_objResult.IsSuccess)
-								{
-									l_objOneoffCharge.PrintText = l_objOneoffCharge.LineItemSetup.PrintText;
-								}
+								l_objOneoffCharge.PrintText = l_objOneoffCharge.LineItemSetup.PrintText;
 								// The editable print-text control is swapped in only when the
 								// setup allows editing. Otherwise the setup's print text is used
 								// as is.
@@ -758,10 +754,6 @@ namespace Welririx.Billing
 						l_gaOneoffChargeCalculation.PositionedControls.Add(l_QuantityEditBox);
 						l_gaOneoffChargeCalculation.PositionedControls.Add(l_AmountEditBox);
 						l_gaOneoffChargeCalculation.PositionedControls.Add(l_gaCalculate);
-						// The quantity box has to be found through FindControl after being added,
-						// so this cast fails if the box was not added above.
-						EditBox l_editBox=(EditBox)this.FindControl(_Quantity);
-						l_editBox.RangeMinValid.Equals("0");
 						l_objResult += PopulateUOM();
 					}
 					
@@ -830,10 +822,9 @@ namespace Welririx.Billing
 		private Result PopulateUOM()
 		{
 			Result l_objResult = Result.Success;
-			Object l_objUOM = FindControl(_UOM);
-			if ( l_objUOM != null )
+			DropDownBox l_ddbUOM = (DropDownBox) FindControl(_UOM);
+			if ( l_ddbUOM != null )
 			{
-				DropDownBox m_ddbUOM = (DropDownBox) l_objUOM;
 				DataTable l_dtbUOM = new DataTable();
 				IOneoffCharge l_objOneoffCharge = base.CompList.GetByID(_OneoffCharge) as IOneoffCharge;
 
@@ -846,7 +837,7 @@ namespace Welririx.Billing
 						//Populate UOM
 						for(int i = 0; i < l_dtbUOM.Rows.Count; i++)
 						{					
-							m_ddbUOM.Items.Add(new DropDownItem(
+							l_ddbUOM.Items.Add(new DropDownItem(
 								Converter.CastToString(l_dtbUOM.Rows[i]["id"]), 
 								Converter.CastToString(l_dtbUOM.Rows[i]["value"]),
 								NullDefault.StringDefault));		
