@@ -102,7 +102,7 @@ namespace Welririx.Billing
         private const string _CALCULATION_AMOUNTEditbox						= "ebAmount";
         private const string _SUMMARY_PRINCIPALEditbox						= "ebPrincipalCharges";
         private const string _SUMMARY_PENALTYEditbox						= "ebPenalty";
-        private const string _SUMMARY_ADJUSTMENTSLEditbox					= "ebAdjustments";
+        private const string _SUMMARY_ADJUSTMENTSEditbox					= "ebAdjustments";
         private const string _SUMMARY_PAYMENTEditbox						= "ebPayments";
         private const string _SUMMARY_UNPAIDEditbox							= "ebUnpaidBalances";	
         private const string _ONEOFFCHARGE_TabControl				        = "tabOneoffCharge";
@@ -537,10 +537,10 @@ namespace Welririx.Billing
             {
                 // For the ShortDate format p_oTextValue must be a boxed DateTime, or the unboxing
                 // cast throws. The null-default date renders as an empty string.
-                DateTime dD  =(DateTime)p_oTextValue;
-                if (dD != NullDefault.DateTimeDefault)
+                DateTime dateValue  =(DateTime)p_oTextValue;
+                if (dateValue != NullDefault.DateTimeDefault)
                 {
-                    strValue = dD.ToShortDateString();
+                    strValue = dateValue.ToShortDateString();
                 }
                 else
                 {
@@ -997,7 +997,7 @@ namespace Welririx.Billing
                                         "", false, false, 700);
                                     // The outer area holds the left detail in column 0 and the
                                     // step table in column 1 for this rate's row.
-                                    myGroupArea.PositionedControls.AddAtPosition( theOuterGroupArea, 0, Converter.CastToInt( strCount) );
+                                    myGroupArea.PositionedControls.AddAtPosition( theOuterGroupArea, 0, count );
                                     // The one-off's Value is passed as a string and parsed back to
                                     // a double in RenderRateTableRangeDetail. A value that does
                                     // not parse makes the tooltip show 0 units.
@@ -1088,7 +1088,7 @@ namespace Welririx.Billing
                 _ICONURL_RATETABLEDETAIL_GroupArea, 
                 false, false, 250);
             // Each summary block takes column 0 of its own row, after the rate rows.
-            outerGroupArea.PositionedControls.AddAtPosition(innerGroupArea, 0, Converter.CastToInt(lineCount));
+            outerGroupArea.PositionedControls.AddAtPosition(innerGroupArea, 0, lineCount);
 
             bool bCalculationPerformed = false;
 
@@ -1276,12 +1276,12 @@ namespace Welririx.Billing
                 // The factor converts one unit of the one-off's measure into the rate's measure.
                 // For example, with Value 500 and a factor of 0.5 the tooltip reads "( 500 A * 0.5
                 // ) = 250 B )", with the product rounded to whole units.
-                double conversionFactor =  UnitOfMeasure.Convert(Convert.ToDouble(1), 
+                double conversionFactor =  UnitOfMeasure.Convert(1, 
                ServerApplication.UnitsOfMeasureConfig.GetVolumeUnit(p_strUOM),
                ServerApplication.UnitsOfMeasureConfig.GetVolumeUnit(p_objLineItemRate.CalculationDetail.UnitOfMeasure));
 
                 tooltip							="( " + p_strUnit + " " + p_strUOM + " * " + Converter.CastToString(conversionFactor) +
-                    " ) = " + Converter.CastToString(Math.Round((double)(unitOfMeasure * conversionFactor),0)) +
+                    " ) = " + Converter.CastToString(Math.Round(unitOfMeasure * conversionFactor,0)) +
                     " " + p_objLineItemRate.CalculationDetail.UnitOfMeasure + " )";
             }
             else
@@ -1371,13 +1371,13 @@ namespace Welririx.Billing
 
             // Column names
             string quantityHeaderText		        ="&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
-            Label lblquantity				=CreateLabel("lblQuantity" + p_strCount, "" + quantityHeaderText + "<B>Quantity</B>", "", 140, NullDefault.StringDefault);
+            Label lblquantity				=CreateLabel("lblQuantity" + p_strCount, quantityHeaderText + "<B>Quantity</B>", "", 140, NullDefault.StringDefault);
             theRightSubGroupArea.PositionedControls.AddAtPosition( lblquantity, 0, 0 );
             String spaceText			            ="&nbsp;&nbsp;&nbsp;&nbsp;";
             string billedUsageHeaderText	        =spaceText + "<B>&nbsp;&nbsp;Billed Usage<br>" + 
                 spaceText + "&nbsp;(" + p_objLineItemRate.CalculationDetail.UnitOfMeasure + ")</B>";		
-            Label lblBulledUsagr			= CreateLabel("lblBilled" + p_strCount, "" + billedUsageHeaderText, "", 90, NullDefault.StringDefault);
-            theRightSubGroupArea.PositionedControls.AddAtPosition( lblBulledUsagr, 1, 0 );
+            Label lblBilledUsage			= CreateLabel("lblBilled" + p_strCount, billedUsageHeaderText, "", 90, NullDefault.StringDefault);
+            theRightSubGroupArea.PositionedControls.AddAtPosition( lblBilledUsage, 1, 0 );
             String spaceText1				="&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
             Label lblrate					= CreateLabel("lblRate" + p_strCount, spaceText1 + "<B>Rate</B>", "", 90, NullDefault.StringDefault);
             theRightSubGroupArea.PositionedControls.AddAtPosition( lblrate, 2, 0 );
@@ -1418,9 +1418,9 @@ namespace Welririx.Billing
                         theRightSubGroupArea.PositionedControls.AddAtPosition( ebquantity, 0, stepNum );
 
                         String strUsageQty			=Converter.CastToString(GetStepUsage(stepNum, p_objLineItemRate));
-                        EditBox ebUsagQty			= CreateEditBox("ebBilledUsag" + p_strCount + strI, false, 0, "", 90, 
-                            (object)strUsageQty, "", EditBox.TextFormats.FixedPoint, 2);
-                        theRightSubGroupArea.PositionedControls.AddAtPosition( ebUsagQty, 1, stepNum );
+                        EditBox ebUsageQty			= CreateEditBox("ebBilledUsag" + p_strCount + strI, false, 0, "", 90, 
+                            strUsageQty, "", EditBox.TextFormats.FixedPoint, 2);
+                        theRightSubGroupArea.PositionedControls.AddAtPosition( ebUsageQty, 1, stepNum );
 
                         String strRate				=Converter.CastToString(GetStepRate(stepNum, rateTableDetail));
                         // Rates show 4 decimals and quantities and charges show 2, so small
@@ -1429,18 +1429,18 @@ namespace Welririx.Billing
                             strRate, "", EditBox.TextFormats.FloatingPoint, 4);
                         theRightSubGroupArea.PositionedControls.AddAtPosition( ebrate, 2, stepNum );
 
-                        decimal stepChage			=GetStepCharge(stepNum, p_objLineItemRate);
+                        decimal stepCharge			=GetStepCharge(stepNum, p_objLineItemRate);
                         EditBox ebCalculatedCharge	= CreateEditBox("ebCalculatedCharge" + p_strCount + strI, false, 0, "", 90, 
-                            Converter.CastToString(stepChage), "", EditBox.TextFormats.FloatingPoint, 2);
+                            Converter.CastToString(stepCharge), "", EditBox.TextFormats.FloatingPoint, 2);
                         theRightSubGroupArea.PositionedControls.AddAtPosition( ebCalculatedCharge, 3, stepNum );
 
                         // Tooltip example: usage 100 at rate 0.25 with a stored charge of 25 reads
                         // "Calculated Charge ( 100 x 0.25 = 25 )". The shown charge is the stored
                         // value rounded to 2 places, not the product of the two strings.
                         string strLabel				= "Calculated Charge ( " + strUsageQty + " x " + strRate + 
-                            " = " + Converter.CastToString(Math.Round(stepChage,2)) + " )";
+                            " = " + Converter.CastToString(Math.Round(stepCharge,2)) + " )";
                         ebquantity.LabelTip			= strLabel;								
-                        sumCharge					+=GetStepCharge(stepNum, p_objLineItemRate);
+                        sumCharge					+=stepCharge;
                         // stepNum is reset from i at the top of each pass. This increment only
                         // matters after the last pass, where it sets the row for the total.
                         stepNum++;
