@@ -26,7 +26,6 @@ namespace Welririx.Tests
 			Assert.False(l_objResult.IsSuccess);
 			Assert.Equal(2473999, l_objResult.Code);
 			Assert.Equal("first", l_objResult.Description);
-			Assert.Equal(ResultSeverity.Error, l_objResult.Severity);
 			Assert.False(new Result(this, 5, ResultSeverity.Warning, "w").IsSuccess);
 			Assert.True((Result.Success + new Result(this, 2, ResultSeverity.Informational, "i")).IsSuccess);
 		}

@@ -91,11 +91,6 @@ namespace Welririx.Core
 		{
 			get { return _Exception; }
 		}
-
-		public ResultSeverity Severity
-		{
-			get { return _Severity; }
-		}
 		#endregion
 
 		#region Operators
